@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Rendering
+namespace LineProfiler.Rendering
 {
     public static class ExtensionMethods
     {

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-namespace Rendering
+namespace LineProfiler.Rendering
 {
     /// <summary>
     /// Draws the current frame at the render rectangle and fills the rest of the client area with

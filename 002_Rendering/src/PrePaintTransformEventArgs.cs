@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace Rendering
+namespace LineProfiler.Rendering
 {
     /// <summary>
     /// ViewRect is in OriginalBitmap pixels, and ZoomFactor is screen pixels per data pixel.

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 
-namespace Rendering
+namespace LineProfiler.Rendering
 {
     /// <summary>
     /// The view is a center in data pixels plus a scale. A window point equals (data point -

@@ -1,4 +1,4 @@
-namespace Rendering
+namespace LineProfiler.Rendering
 {
     partial class ScrollZoomWindow
     {

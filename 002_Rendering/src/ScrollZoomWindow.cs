@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace Rendering
+namespace LineProfiler.Rendering
 {
     public partial class ScrollZoomWindow : Control
     {
