@@ -281,26 +281,26 @@ namespace LineProfiler.Rendering
              {
                  if (EnableSideAutoScrolling)
                  {
-                     var newPos = Cursor.Position;
-                     if (Cursor.Position.X < _scrollRect.X)
+                     var newPos = PointToClient(Cursor.Position);
+                     if (newPos.X < _scrollRect.X)
                      {
                          newPos.X = _scrollRect.X;
-                         Cursor.Position = newPos;
+                         Cursor.Position = PointToScreen(newPos);
                      }
-                     if (Cursor.Position.Y < _scrollRect.Y)
+                     if (newPos.Y < _scrollRect.Y)
                      {
                          newPos.Y = _scrollRect.Y;
-                         Cursor.Position = newPos;
+                         Cursor.Position = PointToScreen(newPos);
                      }
-                     if (Cursor.Position.X > _scrollRect.X + _scrollRect.Width)
+                     if (newPos.X > _scrollRect.X + _scrollRect.Width)
                      {
                          newPos.X = _scrollRect.X + _scrollRect.Width;
-                         Cursor.Position = newPos;
+                         Cursor.Position = PointToScreen(newPos);
                      }
-                     if (Cursor.Position.Y > _scrollRect.Y + _scrollRect.Height)
+                     if (newPos.Y > _scrollRect.Y + _scrollRect.Height)
                      {
                          newPos.Y = _scrollRect.Y + _scrollRect.Height;
-                         Cursor.Position = newPos;
+                         Cursor.Position = PointToScreen(newPos);
                      }
                  }
                  // Clearing the origin makes the next drag start where it is pressed instead of
@@ -329,7 +329,7 @@ namespace LineProfiler.Rendering
                     // it, so the cursor is then moved to where that point now appears.
                     var zoomFixPoint = this._controller.DataPointFromWindowPoint(localMouse.ToPointF());
                     bool zoomFixPointVisible = false;
-                    if (this._controller.CalcRenderRect().Contains(zoomFixPoint))
+                    if (this._controller.CalcRenderRect().Contains(localMouse))
                     {
                         zoomFixPointVisible = true;
                     }
