@@ -121,16 +121,32 @@ namespace LineProfiler.Rendering
             }
         }
 
-        public void Update(Bitmap image)
+        /// <summary>
+        /// A turned frame is drawn from a turned copy, so the caller's bitmap stays as it is.
+        /// </summary>
+        public void Update(Bitmap image, RotateFlipType rotation)
         {
             _data = image;
+            if (image != null && rotation != RotateFlipType.RotateNoneFlipNone)
+            {
+                _data = (Bitmap)image.Clone();
+                _data.RotateFlip(rotation);
+            }
         }
 
-        public void Update(IntPtr ptr, Size size, int stride)
+        public void Update(IntPtr ptr, Size size, int stride, RotateFlipType rotation)
         {
             // This Bitmap reads straight from the memory at ptr. That memory has to stay valid
             // while this frame can still be painted.
-            _data = new Bitmap(size.Width, size.Height, stride, System.Drawing.Imaging.PixelFormat.Format32bppRgb, ptr);
+            Update(new Bitmap(size.Width, size.Height, stride, System.Drawing.Imaging.PixelFormat.Format32bppRgb, ptr), rotation);
+        }
+
+        /// <summary>
+        /// Turns the frame that is shown now. Later frames get the whole turn through Update.
+        /// </summary>
+        public void Rotate(RotateFlipType turn)
+        {
+            Update(_data, turn);
         }
 
         #region IDisposable Members

@@ -18,6 +18,11 @@ namespace LineProfiler.Rendering
         float _scale = 1;
         bool _ImageAllwaysFillsControl = false;
 
+        /// <summary>
+        /// The turn of the shown frame, in clockwise quarter turns.
+        /// </summary>
+        public RotateFlipType Rotation { get; private set; }
+
         public ScrollZoomController(Control window)
         {
             _window = window;
@@ -63,6 +68,9 @@ namespace LineProfiler.Rendering
 
         public void UpdateSize(Size size)
         {
+            // A frame turned by a quarter shows with its sides swapped.
+            if (((int)Rotation & 1) != 0)
+                size = size.Swap();
             // Only the first frame sets the center, so later frames keep the user's pan position
             // even when their size changes.
             if (!hasInitialData)
@@ -184,6 +192,7 @@ namespace LineProfiler.Rendering
             // the old width. For example, with W 100, the center (30,10) becomes (10,70).
             _center = new PointF(_center.Y, _dataSize.Width - _center.X);
             _dataSize = _dataSize.Swap();
+            Rotation = (RotateFlipType)(((int)Rotation + 3) % 4);
             FixDisplayParams();
         }
         public void RotateRight()
@@ -191,6 +200,7 @@ namespace LineProfiler.Rendering
             // Rotating right maps (x, y) to (H - y, x), where H is the old height.
             _center = new PointF(_dataSize.Height - _center.Y, _center.X);
             _dataSize = _dataSize.Swap();
+            Rotation = (RotateFlipType)(((int)Rotation + 1) % 4);
             FixDisplayParams();
         }
     }

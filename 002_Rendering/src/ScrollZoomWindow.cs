@@ -134,13 +134,13 @@ namespace LineProfiler.Rendering
         /// <summary>
         /// The arrival is counted first. The size goes to the controller before the renderer gets
         /// the frame, so the next paint uses a matching render rectangle. The bitmap is kept by
-        /// reference and is not copied.
+        /// reference and is copied only while the view is turned.
         /// </summary>
         public void UpdateImage(Bitmap img)
         {
             _inputFPS.NotifyFrame();
             _controller.UpdateSize(img.Size);
-            _renderer.Update(img);
+            _renderer.Update(img, _controller.Rotation);
             Invalidate();
         }
 
@@ -153,7 +153,7 @@ namespace LineProfiler.Rendering
         {
             _inputFPS.NotifyFrame();
             _controller.UpdateSize(size);
-            _renderer.Update(ptr, size, stride);
+            _renderer.Update(ptr, size, stride, _controller.Rotation);
             Invalidate();
         }
 
@@ -162,11 +162,15 @@ namespace LineProfiler.Rendering
         public void RotateLeft()
         {
             _controller.RotateLeft();
+            _renderer.Rotate(RotateFlipType.Rotate270FlipNone);
+            Invalidate();
         }
 
         public void RotateRight()
         {
             _controller.RotateRight();
+            _renderer.Rotate(RotateFlipType.Rotate90FlipNone);
+            Invalidate();
         }
 
         public void ZoomIn()
