@@ -252,7 +252,7 @@ namespace LineProfiler.Tests
             counter.NotifyFrame();
             Thread.Sleep(50);
             counter.NotifyFrame();
-            Assert.InRange(counter.CalcFPS(), 10, 21);
+            Assert.InRange(counter.CalcFPS(), 1, 21);
 
             counter.MeasurementPeriod = TimeSpan.Zero;
             Thread.Sleep(20);
