@@ -87,6 +87,16 @@ namespace LineProfiler.Tests
             return Get<Panel>(form, "pnlLineProfileContainer").Visible && Get<Panel>(form, "pnlColumnProfileContainer").Visible;
         }
 
+        /// <summary>
+        /// Live video runs, both profiles show and the button reads "Stop Live"; or none of these.
+        /// </summary>
+        static void AssertLive(Form1 form, bool live)
+        {
+            Assert.Equal(live, Camera(form).LiveVideoRunning);
+            Assert.Equal(live, ProfilesShown(form));
+            Assert.Equal(live ? "Stop Live" : "Start Live", Get<Button>(form, "btnLive").Text);
+        }
+
         static void Click(Form1 form, string button)
         {
             Get<Button>(form, button).PerformClick();
@@ -131,15 +141,13 @@ namespace LineProfiler.Tests
         public void WithoutASavedDeviceStartLiveAndPropertiesDoNothing()
         {
             Form1 form = Start();
-            Assert.False(ProfilesShown(form));
+            AssertLive(form, false);
 
             Click(form, "btnLive");
             Form dialog = Ui.AnswerDialog(() => { Click(form, "btnProperties"); Ui.Pump(300); }, d => d.Close());
 
             Assert.Null(dialog);
-            Assert.Equal("Start Live", Get<Button>(form, "btnLive").Text);
-            Assert.False(ProfilesShown(form));
-            Assert.False(Camera(form).LiveVideoRunning);
+            AssertLive(form, false);
         }
 
         [Fact]
@@ -149,9 +157,7 @@ namespace LineProfiler.Tests
             ChooseDevice(form, _image);
 
             Assert.True(File.Exists(Path.Combine(_temp, "TIS Line Profiler", "device.xml")));
-            Assert.True(Camera(form).LiveVideoRunning);
-            Assert.True(ProfilesShown(form));
-            Assert.Equal("Stop Live", Get<Button>(form, "btnLive").Text);
+            AssertLive(form, true);
 
             bool runningWhileOpen = true;
             Ui.AnswerDialog(() => Click(form, "btnDevice"), dialog =>
@@ -170,9 +176,7 @@ namespace LineProfiler.Tests
 
             Form1 form = Start();
 
-            Assert.True(Camera(form).LiveVideoRunning);
-            Assert.True(ProfilesShown(form));
-            Assert.Equal("Stop Live", Get<Button>(form, "btnLive").Text);
+            AssertLive(form, true);
         }
 
         [Fact]
@@ -271,14 +275,10 @@ namespace LineProfiler.Tests
             ChooseDevice(form, _image);
 
             Click(form, "btnLive");
-            Assert.False(Camera(form).LiveVideoRunning);
-            Assert.False(ProfilesShown(form));
-            Assert.Equal("Start Live", Get<Button>(form, "btnLive").Text);
+            AssertLive(form, false);
 
             Click(form, "btnLive");
-            Assert.True(Camera(form).LiveVideoRunning);
-            Assert.True(ProfilesShown(form));
-            Assert.Equal("Stop Live", Get<Button>(form, "btnLive").Text);
+            AssertLive(form, true);
         }
 
         [Fact]
