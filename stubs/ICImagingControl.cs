@@ -107,7 +107,8 @@ namespace TIS.Imaging
         }
 
         /// <summary>
-        /// Lets the user pick an image file as the device. OK opens it.
+        /// Lets the user pick an image file as the device. OK opens it; a file that is no readable
+        /// image is refused, the device stays as it was and the result is Cancel.
         /// </summary>
         public DialogResult ShowDeviceSettingsDialog()
         {
@@ -115,10 +116,20 @@ namespace TIS.Imaging
             {
                 dialog.Title = "Device";
                 dialog.Filter = "Images|*.png;*.bmp;*.jpg;*.jpeg;*.gif;*.tif;*.tiff|All files|*.*";
+                // Start in a folder that exists, so that a typed path is taken.
+                dialog.InitialDirectory = DeviceValid ? Path.GetDirectoryName(_device) : Environment.CurrentDirectory;
                 DialogResult result = dialog.ShowDialog();
-                if (result == DialogResult.OK)
-                    OpenDevice(dialog.FileName);
-                return result;
+                try
+                {
+                    if (result == DialogResult.OK)
+                        OpenDevice(dialog.FileName);
+                    return result;
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show(string.Format("{0} is no readable image.", Path.GetFileName(dialog.FileName)), "Device");
+                    return DialogResult.Cancel;
+                }
             }
         }
 

@@ -112,15 +112,16 @@ namespace LineProfiler.Tests
         }
 
         /// <summary>
-        /// Device, then the file typed into the open-file dialog and Open.
+        /// Device, then the file typed into the open-file dialog and Open; a dialog that follows
+        /// goes to then.
         /// </summary>
-        static void ChooseDevice(Form1 form, string file)
+        static void ChooseDevice(Form1 form, string file, params Action<Form>[] then)
         {
-            Ui.AnswerDialog(() => Click(form, "btnDevice"), dialog =>
+            Ui.AnswerDialog(() => Click(form, "btnDevice"), new Action<Form>[] { dialog =>
             {
                 Ui.All(dialog).OfType<ComboBox>().Single(c => c.Focused).Text = file;
                 Ui.All(dialog).OfType<Button>().Single(b => b.Text == "Open").PerformClick();
-            });
+            } }.Concat(then).ToArray());
         }
 
         [Fact]
@@ -167,6 +168,25 @@ namespace LineProfiler.Tests
             });
             Assert.False(runningWhileOpen);
             Assert.False(Camera(form).LiveVideoRunning);
+        }
+
+        [Fact]
+        public void AFileThatIsNoImageIsRefusedAndTheDeviceStays()
+        {
+            Form1 form = Start();
+            ChooseDevice(form, _image);
+            string state = File.ReadAllText(Path.Combine(_temp, "TIS Line Profiler", "device.xml"));
+            string bad = Path.Combine(_temp, "bad.png");
+            File.WriteAllText(bad, "no image");
+
+            string refusal = null;
+            ChooseDevice(form, bad, d => { refusal = Ui.Get<string>(d, "msgbox_text"); d.Close(); });
+
+            Assert.Equal("bad.png is no readable image.", refusal);
+            Assert.Equal(state, File.ReadAllText(Path.Combine(_temp, "TIS Line Profiler", "device.xml")));
+            Assert.False(Camera(form).LiveVideoRunning);
+            Click(form, "btnLive");
+            AssertLive(form, true);
         }
 
         [Fact]

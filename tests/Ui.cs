@@ -72,20 +72,23 @@ namespace LineProfiler.Tests
         }
 
         /// <summary>
-        /// Runs act; the first modal dialog that opens meanwhile is handed to answer. Returns that
-        /// dialog, or null when none opened.
+        /// Runs act; the modal dialogs that open meanwhile are handed to the answers in turn.
+        /// Returns the last dialog answered, or null when none opened.
         /// </summary>
-        public static Form AnswerDialog(Action act, Action<Form> answer)
+        public static Form AnswerDialog(Action act, params Action<Form>[] answers)
         {
             Form dialog = null;
+            int answered = 0;
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (sender, e) =>
             {
-                dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-                if (dialog == null)
+                Form open = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (open == null || open == dialog)
                     return;
-                timer.Stop();
-                answer(dialog);
+                dialog = open;
+                if (++answered == answers.Length)
+                    timer.Stop();
+                answers[answered - 1](dialog);
             };
             timer.Start();
             act();
