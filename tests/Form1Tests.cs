@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using LineProfiler.Rendering;
 using TIS.Imaging;
@@ -372,6 +373,15 @@ namespace LineProfiler.Tests
             Assert.False(oldShows(drawn));
             Ui.Get<ContextMenuStrip>(chart, "_menu").Items[1].PerformClick();
             Assert.True(oldShows(Ui.Snap(chart)));
+
+            // A frame from another thread waits for the UI thread, which paints the history.
+            Profile gray = Flat(Color.Gray);
+            var camera = new Thread(() => Ui.Call(chart, "UpdateData", gray));
+            camera.Start();
+            Thread.Sleep(300);
+            Assert.NotSame(gray, Plotted(form, "ctrlLineProfile"));
+            Ui.WaitFor(() => !camera.IsAlive);
+            Assert.Same(gray, Plotted(form, "ctrlLineProfile"));
         }
 
         static Profile Flat(Color color)
@@ -443,8 +453,8 @@ namespace LineProfiler.Tests
             {
                 Func<Rectangle, Rectangle> correct = r => (Rectangle)Ui.Call(form, "BuildCorrectedRectangle", r.Location, r.Size, bitmap);
 
-                Assert.Equal(new Rectangle(5, 7, 640, 1), correct(new Rectangle(5, 7, 800, 1)));
-                Assert.Equal(new Rectangle(3, 2, 1, 480), correct(new Rectangle(3, 2, 1, 900)));
+                Assert.Equal(new Rectangle(5, 7, 635, 1), correct(new Rectangle(5, 7, 800, 1)));
+                Assert.Equal(new Rectangle(3, 400, 1, 80), correct(new Rectangle(3, 400, 1, 100)));
                 Assert.Equal(new Rectangle(3, 2, 100, 50), correct(new Rectangle(3, 2, 100, 50)));
             }
         }

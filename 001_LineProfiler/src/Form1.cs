@@ -114,9 +114,9 @@ namespace LineProfiler
 
                 // Make sure the line doesn't go beyond the right edge of the image
                 PointF lineEndPoint = scrollZoomWindow1.DataPointFromWindowPoint(new PointF(scrollZoomWindow1.Width, _lineProfileOffset));
-                // BuildCorrectedRectangle caps width and height at the bitmap's width and height
-                // and leaves the location unchanged. For example, a size of 800x1 on a 640x480
-                // bitmap becomes 640x1.
+                // BuildCorrectedRectangle caps width and height so the rectangle ends at the
+                // bitmap's right and bottom edges, and leaves the location unchanged. For example,
+                // a size of 800x1 at (5,7) on a 640x480 bitmap becomes 635x1.
                 Rectangle correctedLineProfileRectangle = BuildCorrectedRectangle(p1, new Size((int)lineEndPoint.X - p1.X, 1), e.ImageBuffer.Bitmap);
                 _lineProfile = Profile.CreateLineProfile(e.ImageBuffer.Bitmap, correctedLineProfileRectangle);
             }
@@ -151,10 +151,10 @@ namespace LineProfiler
         private Rectangle BuildCorrectedRectangle(Point location, Size size, Bitmap bmp)
         {
             Rectangle correctContent = new Rectangle(location, size);
-            if (correctContent.Height > bmp.Height)
-                correctContent.Height = bmp.Height;
-            if (correctContent.Width > bmp.Width)
-                correctContent.Width = bmp.Width;
+            if (correctContent.Bottom > bmp.Height)
+                correctContent.Height = bmp.Height - correctContent.Y;
+            if (correctContent.Right > bmp.Width)
+                correctContent.Width = bmp.Width - correctContent.X;
             return correctContent;
         }
         #endregion Live acquisition profile extraction
@@ -190,7 +190,10 @@ namespace LineProfiler
         private void btnDevice_Click(object sender, EventArgs e)
         {
             // Live video is stopped before the dialog opens. Only an OK result restarts it.
+            EnableLineProfile = false;
+            EnableColumnProfile = false;
             _icImagingControl1.LiveStop();
+            btnLive.Text = "Start Live";
 
             DialogResult res = _icImagingControl1.ShowDeviceSettingsDialog();
             // If the user clicked "OK", then save the device settings to file and restart live video

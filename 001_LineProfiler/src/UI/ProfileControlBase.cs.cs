@@ -72,8 +72,8 @@ namespace LineProfiler.UI
             // here.
             PointF[] points = data.Select((val, index) => TransformCoordinate(index, val)).ToArray();
 
-            Pen pen = new Pen(Color.FromArgb(alpha, color), width);
-            g.DrawLines(pen, points);
+            using (Pen pen = new Pen(Color.FromArgb(alpha, color), width))
+                g.DrawLines(pen, points);
         }
 
         void DrawProfile(Graphics g, Color color, int width, int[] data)
@@ -115,6 +115,7 @@ namespace LineProfiler.UI
             {
                 e.Graphics.DrawLine(dashedLine, TransformCoordinate(0, gapSize * i), TransformCoordinate(PixelCount, gapSize * i));
             }
+            dashedLine.Dispose();
 
             if (EnableRGBMode)
             {
@@ -169,6 +170,17 @@ namespace LineProfiler.UI
 
         public void UpdateData(Profile data)
         {
+            // A frame from another thread is handed to the UI thread, which paints from the queue.
+            if (InvokeRequired)
+            {
+                try
+                {
+                    this.Invoke(new Action<Profile>(UpdateData), data);
+                }
+                catch (InvalidOperationException) { }
+                return;
+            }
+
             // The frame being replaced goes into history, so the queue never holds the frame that
             // is now showing, and it holds at most HistoryLength entries.
             _history.Enqueue(_data);
