@@ -95,6 +95,12 @@ namespace LineProfiler.Tests
             view.ZoomOut();
             Assert.Equal(1, view.Zoom, 3);
 
+            // The wheel zooms about the cursor, the form being away from the screen's corner.
+            view.EnableMouseWheelZoom = true;
+            Ui.Mouse(_host, "OnMouseWheel", MouseButtons.None, new PointF(100, 50), 120);
+            Assert.Equal(1.2f, view.Zoom, 3);
+            view.Zoom = 1;
+
             Func<PointF> centre = () => view.DataPointFromWindowPoint(new PointF(100, 50));
             view.MoveRight();
             Assert.Equal(new PointF(250, 100), centre());

@@ -30,11 +30,11 @@ namespace LineProfiler.Rendering
 
         /// <summary>
         /// Frames are counted as intervals, so 11 frames spread over 2 seconds give 5 fps. Fewer
-        /// than two frames give 0.
+        /// than two frames, or frames all in one clock tick, give 0.
         /// </summary>
         public double CalcFPS()
         {
-            if (_frameTimes.Count < 2)
+            if (_frameTimes.Count < 2 || _frameTimes.Last.Value == _frameTimes.First.Value)
             {
                 return 0;
             }

@@ -15,6 +15,7 @@ namespace LineProfiler.Rendering
         Bitmap _data;
         bool _disposed;
         Bitmap _output;
+        Bitmap _wrapper;
 
         public EventHandler<PrePaintTransformEventArgs> PrePaintTransform { get; set; }
 
@@ -73,7 +74,9 @@ namespace LineProfiler.Rendering
                 // else paints that background.
                 reg.Exclude(renderRect);
             }
-            pe.Graphics.FillRegion(new SolidBrush(_window.BackColor), reg);
+            using (var brush = new SolidBrush(_window.BackColor))
+                pe.Graphics.FillRegion(brush, reg);
+            reg.Dispose();
         }
 
         private void DoPrepaintTransform(RectangleF renderRect, Rectangle clientRect, PaintEventArgs pe)
@@ -137,8 +140,14 @@ namespace LineProfiler.Rendering
         public void Update(IntPtr ptr, Size size, int stride, RotateFlipType rotation)
         {
             // This Bitmap reads straight from the memory at ptr. That memory has to stay valid
-            // while this frame can still be painted.
-            Update(new Bitmap(size.Width, size.Height, stride, System.Drawing.Imaging.PixelFormat.Format32bppRgb, ptr), rotation);
+            // while this frame can still be painted. The previous frame's Bitmap is released.
+            Bitmap previous = _wrapper;
+            _wrapper = new Bitmap(size.Width, size.Height, stride, System.Drawing.Imaging.PixelFormat.Format32bppRgb, ptr);
+            Update(_wrapper, rotation);
+            if (previous != null)
+            {
+                previous.Dispose();
+            }
         }
 
         /// <summary>
@@ -164,8 +173,9 @@ namespace LineProfiler.Rendering
 
         private void Dispose(bool disposing)
         {
-            if (!this._disposed)
+            if (!this._disposed && disposing && _output != null)
             {
+                _output.Dispose();
             }
             this._disposed = true;
         }

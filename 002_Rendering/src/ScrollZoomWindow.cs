@@ -318,7 +318,8 @@ namespace LineProfiler.Rendering
             if (this.EnableMouseWheelZoom)
             {
                 Point localMouse = e.Location;
-                if (this.Parent != null)
+                // The hooked ancestor's own position is not in its client coordinates.
+                if (this.Parent != null && this.Parent != _oldParent)
                 {
                     if (this.Parent.Top != 0 || this.Parent.Left != 0)
                     {
