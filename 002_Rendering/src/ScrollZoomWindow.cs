@@ -317,16 +317,9 @@ namespace LineProfiler.Rendering
         {
             if (this.EnableMouseWheelZoom)
             {
-                Point localMouse = e.Location;
-                // The hooked ancestor's own position is not in its client coordinates.
-                if (this.Parent != null && this.Parent != _oldParent)
-                {
-                    if (this.Parent.Top != 0 || this.Parent.Left != 0)
-                    {
-                        localMouse.Offset(-this.Parent.Left, -this.Parent.Top);
-                    }
-                }
-                localMouse.Offset(-this.Left, -this.Top);
+                // The event comes in the hooked ancestor's client coordinates, however deep this
+                // control sits below it.
+                Point localMouse = PointToClient(((Control)sender).PointToScreen(e.Location));
 
                 if (this.ClientRectangle.Contains(localMouse))
                 {
