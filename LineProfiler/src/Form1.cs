@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using StdFmt = System.Drawing.Drawing2D;
+using System.Drawing.Drawing2D;
 using LineProfiler.UI;
 using LineProfiler.Rendering;
 using TIS.Imaging;
@@ -109,8 +109,7 @@ namespace LineProfiler
             // the row offset is used.
             if (lineStartPointOnScreen.X >= 0.0f)
             {
-                PointF lineStartPoint = scrollZoomWindow1.DataPointFromWindowPoint(new PointF(0.0f, 0.0f));
-                Point p1 = new Point((int)lineStartPoint.X, _lineProfileOffset);
+                Point p1 = new Point((int)lineStartPointOnScreen.X, _lineProfileOffset);
 
                 // Make sure the line doesn't go beyond the right edge of the image
                 PointF lineEndPoint = scrollZoomWindow1.DataPointFromWindowPoint(new PointF(scrollZoomWindow1.Width, _lineProfileOffset));
@@ -233,7 +232,7 @@ namespace LineProfiler
                 // The line is one window pixel thick at every zoom level.
                 RectangleF rect = new RectangleF(p1.X, p1.Y, p2.X - p1.X, 1.0f);
                 e.Graphics.FillRectangle(Brushes.Red, rect);
-                e.Graphics.SetClip(rect, StdFmt.CombineMode.Exclude);
+                e.Graphics.SetClip(rect, CombineMode.Exclude);
             }
 
             // Print a line on the screen if the column profile is being displayed.
@@ -246,7 +245,7 @@ namespace LineProfiler
 
                 RectangleF rect = new RectangleF(p1.X, p1.Y, 1.0f, p2.Y - p1.Y);
                 e.Graphics.FillRectangle(Brushes.Red, rect);
-                e.Graphics.SetClip(rect, StdFmt.CombineMode.Exclude);
+                e.Graphics.SetClip(rect, CombineMode.Exclude);
             }
         }
 
@@ -318,7 +317,7 @@ namespace LineProfiler
             // inside of the image range so it doesn't get lost.
             if (_isDraggingLineProfile)
             {
-                PointF p1 = scrollZoomWindow1.DataPointFromWindowPoint((PointF)e.Location);
+                PointF p1 = scrollZoomWindow1.DataPointFromWindowPoint(e.Location);
                 // The cast truncates toward zero. The result is then clamped to [0,
                 // LiveDisplayOutputHeight - 1]. For example, with a height of 480, y = 500.7
                 // becomes 479.
@@ -336,7 +335,7 @@ namespace LineProfiler
             }
             else if (_isDraggingColumnProfile)
             {
-                PointF p1 = scrollZoomWindow1.DataPointFromWindowPoint((PointF)e.Location);
+                PointF p1 = scrollZoomWindow1.DataPointFromWindowPoint(e.Location);
                 // The column is clamped the same way, to [0, LiveDisplayOutputWidth - 1].
                 int newColumnProfileOffset = (int)p1.X;
 

@@ -30,10 +30,10 @@ namespace LineProfiler
       {
         // Format32bppArgb is stored B, G, R, A in memory, so the low byte is blue and alpha is
         // ignored.
-        var rgb = (uint)(Marshal.ReadInt32(rgb32data, x * stride));
-        b[x] = (int)rgb & 0xff;
-        g[x] = ((int)rgb & 0xff00) >> 8;
-        r[x] = ((int)rgb & 0xff0000) >> 16;
+        var rgb = Marshal.ReadInt32(rgb32data, x * stride);
+        b[x] = rgb & 0xff;
+        g[x] = (rgb & 0xff00) >> 8;
+        r[x] = (rgb & 0xff0000) >> 16;
 
         // Integer division truncates: pure red (255, 0, 0) gives 85.
         y[x] = (b[x] + g[x] + r[x]) / 3;
@@ -42,7 +42,7 @@ namespace LineProfiler
 
     static public Profile CreateLineProfile(Bitmap image, int line)
     {
-      var DataRect = new Rectangle(0, line, (int)image.Width, 1);
+      var DataRect = new Rectangle(0, line, image.Width, 1);
       var data = image.LockBits(DataRect, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 
       int[] y, r, g, b;
@@ -68,7 +68,7 @@ namespace LineProfiler
 
     static public Profile CreateColumnProfile(Bitmap image, int column)
     {
-      var DataRect = new Rectangle(column, 0, 1, (int)image.Height);
+      var DataRect = new Rectangle(column, 0, 1, image.Height);
       var data = image.LockBits(DataRect, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 
       int[] y, r, g, b;

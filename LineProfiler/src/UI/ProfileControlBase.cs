@@ -33,14 +33,14 @@ namespace LineProfiler.UI
             this.SetStyle(ControlStyles.AllPaintingInWmPaint, true);
             this.SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
             this.SetStyle(ControlStyles.Opaque, true);
-            this.Paint += new PaintEventHandler(LineProfileControl_Paint);
+            this.Paint += new PaintEventHandler(ProfileControlBase_Paint);
             this.MouseClick += new MouseEventHandler(ProfileControlBase_MouseClick);
             this.DataBindings.DefaultDataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged;
             _menu = new ContextMenuStrip();
             ToolStripMenuItem channelItem = (ToolStripMenuItem)_menu.Items.Add("RGB");
             channelItem.Checked = channelItem.CheckOnClick = true;
-            ToolStripMenuItem fadeingItem = (ToolStripMenuItem)_menu.Items.Add("Fading History");
-            fadeingItem.CheckOnClick = true;
+            ToolStripMenuItem fadingItem = (ToolStripMenuItem)_menu.Items.Add("Fading History");
+            fadingItem.CheckOnClick = true;
             ToolStripMenuItem averageItem = (ToolStripMenuItem)_menu.Items.Add("Running Average");
             averageItem.CheckOnClick = true;
             averageItem.Checked = false;
@@ -48,7 +48,7 @@ namespace LineProfiler.UI
             // Binding to the menu items' Checked means a click in the menu flips these properties,
             // so the next repaint picks up the new mode.
             this.DataBindings.Add("EnableRGBMode", channelItem, "Checked");
-            this.DataBindings.Add("EnableFadingHistory", fadeingItem, "Checked");
+            this.DataBindings.Add("EnableFadingHistory", fadingItem, "Checked");
             this.DataBindings.Add("EnableRunningAverage", averageItem, "Checked");
         }
 
@@ -102,7 +102,7 @@ namespace LineProfiler.UI
             return average.Select(x => x / count).ToArray();
         }
 
-        void LineProfileControl_Paint(object sender, PaintEventArgs e)
+        void ProfileControlBase_Paint(object sender, PaintEventArgs e)
         {
             e.Graphics.FillRectangle(Brushes.White, e.ClipRectangle);
 
@@ -198,7 +198,7 @@ namespace LineProfiler.UI
                     this.Invoke(new Action(Invalidate));
                 }
             }
-            catch (InvalidOperationException e) { }
+            catch (InvalidOperationException) { }
         }
 
         #region InitializeComponent
