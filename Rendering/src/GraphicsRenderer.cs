@@ -110,7 +110,7 @@ namespace LineProfiler.Rendering
                 // the client area, and at 0 otherwise. It is then clipped to the client size.
                 var left2 = renderRect.Left > 0 ? (int)renderRect.Left : 0;
                 var top2 = renderRect.Top > 0 ? (int)renderRect.Top: 0;
-                var width2 = renderRect.Left > 0 ? ((int)renderRect.Width) : (int)clientRect.Width;
+                var width2 = renderRect.Left > 0 ? ((int)renderRect.Width) : clientRect.Width;
                 var height2 = renderRect.Top > 0 ? ((int)renderRect.Height) : clientRect.Height;
 
                 if (width2 > clientRect.Width) width2 = clientRect.Width;

@@ -16,7 +16,7 @@ namespace LineProfiler.Rendering
         Size _dataSize = Size.Empty;
         public PointF _center = PointF.Empty;
         float _scale = 1;
-        bool _ImageAllwaysFillsControl = false;
+        bool _imageAlwaysFillsControl = false;
 
         /// <summary>
         /// The turn of the shown frame, in clockwise quarter turns.
@@ -129,7 +129,7 @@ namespace LineProfiler.Rendering
             var renderRect = CalcRenderRect();
 
             // maintain aspect ratio when zooming-out really far
-            if (_ImageAllwaysFillsControl)
+            if (_imageAlwaysFillsControl)
             {
                 var clientAspect = clientRect.Width / (float)clientRect.Height;
                 var renderRectAspect = renderRect.Width / renderRect.Height;
