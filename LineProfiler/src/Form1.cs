@@ -129,7 +129,7 @@ namespace LineProfiler
             // far enough down that the original starting position (y = 0) isn't visible
             if (columnStartPointOnScreen.Y >= 0.0f)
             {
-                Point p1 = new Point(_columnProfileOffset, (int)scrollZoomWindow1.DataPointFromWindowPoint(new PointF(0.0f, 0.0f)).Y);
+                Point p1 = new Point(_columnProfileOffset, (int)columnStartPointOnScreen.Y);
 
                 // Make sure the line doesn't go beyond the bottom of the image
                 PointF p2 = scrollZoomWindow1.DataPointFromWindowPoint(new PointF(_columnProfileOffset, scrollZoomWindow1.Height));
